@@ -53,7 +53,7 @@ public class UIManager : MonoBehaviour
    {
       // Each status branch must drive every panel, otherwise a panel left out stays wherever the
       // previous state put it.
-      if(Runtime.gameStatus == Runtime.GameStatus.NONE)
+      if(Runtime.gameStatus == Runtime.GameStatus.MAIN_MENU)
       {
          // Unscaled delta keeps panels sliding while Time.timeScale is zero, such as in menus or
          // game over.
