@@ -25,6 +25,9 @@ public class Corrupted : MonoBehaviour {
     void PrefsCorrupted( ) {
 
         print("save-data corrupted!");
+        // Cleared first: while the checksum is still bad the writes below are refused and set it
+        // again, and Save signs the values anew, so the next pass wipes them.
+        indeed = false;
         ResetPrefs( );
         // Reloads "game" only after the reset has been saved.
         SceneManager.LoadScene("game");
@@ -59,5 +62,6 @@ public class Corrupted : MonoBehaviour {
     }
 
     public void DownloadGame( ) {
+        Application.OpenURL( "http://manual.example/games/ludumdare40/" );
     }//*
 }

@@ -51,10 +51,9 @@ public class EnemySlug : MonoBehaviour {
         if ( timer > movement_interval ) {
             steps ++;
 
-            // && binds tighter than ||, so any y-distance beyond undashableZoneRadius dashes
-            // regardless of the step count.
-            if ( steps > stepping_limit && Mathf.Abs( transform.position.x - Runtime.playerPosition.x ) > Runtime.undashableZoneRadius
-            || Mathf.Abs( transform.position.y - Runtime.playerPosition.y ) > Runtime.undashableZoneRadius ) {
+            // Past the step limit, a slug farther than undashableZoneRadius on either axis dashes.
+            if ( steps > stepping_limit && ( Mathf.Abs( transform.position.x - Runtime.playerPosition.x ) > Runtime.undashableZoneRadius
+            || Mathf.Abs( transform.position.y - Runtime.playerPosition.y ) > Runtime.undashableZoneRadius ) ) {
 
 
                 // Atan2 of slug minus player points away from the player; the ±90–150 degree

@@ -218,6 +218,7 @@ public class Runtime : MonoBehaviour {
         runtime.txt_lvl.text = lvl.ToString();
         runtime.txt_nextLvl.text = (lvl + 1).ToString();
         orbsTaken = 0;
+        eneKilled = 0;
 
         perma_exp_incrementer = 2f;
 
@@ -240,6 +241,8 @@ public class Runtime : MonoBehaviour {
         }
 
         Load();
+        if (Corrupted.indeed)
+            UnityEngine.SceneManagement.SceneManager.LoadScene("corrupted");
         // Clamp loaded upgrade counts before ApplyPower reads them, so the derived stats and the
         // skill bars stay inside their ranges.
         CheckUpPoints();
@@ -475,9 +478,9 @@ public class Runtime : MonoBehaviour {
         SecurePlayerPrefs.SetInt("up_dmg", 0);
         SecurePlayerPrefs.SetInt("up_mag_rad", 0);
         SecurePlayerPrefs.SetInt("up_player_speed", 0);
-        // One skill point per permanent level, so every earned point is pending again and the GAME
-        // branch of Update asks for it before the run starts.
-        skillPoints = perma_lvl;
+        // Back to the starting point, so every earned point is pending again and the GAME branch of
+        // Update asks for it before the run starts.
+        skillPoints = 1;
         SecurePlayerPrefs.SetInt("sp", skillPoints);
         ReloadGame();
     }
@@ -746,15 +749,13 @@ public class Runtime : MonoBehaviour {
             runtime.as_lvlup.Play();
 
             PlayerControls.vulnerable = false;
-            // Labels are set before lvl++, so during the card choice they show the old level and
-            // the next one.
-            runtime.txt_lvl.text = lvl.ToString();
-            runtime.txt_nextLvl.text = (lvl + 1).ToString();
             levelling_up = true;
             // Leftover experience carries into the next level. For example, 29 against a cap of 28
             // leaves 1.
             exp -= exp_cap;
             lvl++;
+            runtime.txt_lvl.text = lvl.ToString();
+            runtime.txt_nextLvl.text = (lvl + 1).ToString();
             exp_cap = CalculateExpCap(lvl);
             increasingTimeScale += runtime.timeScaleIncrementer;
             if (increasingTimeScale > runtime.timeScaleMax) increasingTimeScale = runtime.timeScaleMax;
