@@ -123,8 +123,11 @@ namespace UnityEngine
             Dictionary<string, string> values = new Dictionary<string, string>();
             if (File.Exists(file))
                 foreach (string line in File.ReadAllLines(file))
-                    if (line.IndexOf('=') > 0)
-                        values[line.Substring(0, line.IndexOf('='))] = line.Substring(line.IndexOf('=') + 1);
+                {
+                    int i = line.IndexOf('=');
+                    if (i > 0)
+                        values[line.Substring(0, i)] = line.Substring(i + 1);
+                }
             return values;
         }
 

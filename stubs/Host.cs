@@ -99,9 +99,7 @@ namespace UnityEngine
                     Send(b, "Start");
                 }
             Triggers();
-            foreach (MonoBehaviour b in Active<MonoBehaviour>().ToList())
-                if (b.started && b.gameObject.active)
-                    Send(b, "Update");
+            Broadcast("Update");
             foreach (Routine r in routines.ToArray())
                 if (routines.Contains(r) && (r.realtime ? Time.unscaledTime : Time.time) >= r.until)
                     Resume(r);
@@ -111,9 +109,7 @@ namespace UnityEngine
                     invokes.Remove(c);
                     Send(c.target, c.method);
                 }
-            foreach (MonoBehaviour b in Active<MonoBehaviour>().ToList())
-                if (b.started && b.gameObject.active)
-                    Send(b, "LateUpdate");
+            Broadcast("LateUpdate");
 
             if (pending != null)
             {
@@ -125,6 +121,13 @@ namespace UnityEngine
                 pending = null;
                 scenes[scene]();
             }
+        }
+
+        static void Broadcast(string message)
+        {
+            foreach (MonoBehaviour b in Active<MonoBehaviour>().ToList())
+                if (b.started && b.gameObject.active)
+                    Send(b, message);
         }
 
         // Runs the coroutine to its next yield and notes when that yield ends.
@@ -182,12 +185,9 @@ namespace UnityEngine
                 }
             foreach ((Collider2D a, Collider2D b) in now)
                 if (!touching.Contains((a, b)) && a.gameObject.active && b.gameObject.active)
-                {
-                    foreach (MonoBehaviour s in a.gameObject.components.OfType<MonoBehaviour>().ToList())
-                        Send(s, "OnTriggerEnter2D", b);
-                    foreach (MonoBehaviour s in b.gameObject.components.OfType<MonoBehaviour>().ToList())
-                        Send(s, "OnTriggerEnter2D", a);
-                }
+                    foreach ((Collider2D self, Collider2D other) in new[] { (a, b), (b, a) })
+                        foreach (MonoBehaviour s in self.gameObject.components.OfType<MonoBehaviour>().ToList())
+                            Send(s, "OnTriggerEnter2D", other);
             now.RemoveWhere(p => !p.Item1.gameObject.active || !p.Item2.gameObject.active);
             touching = now;
         }

@@ -60,8 +60,7 @@ public class JobTests : Play
         Assert.Equal(2, Saved("sp"));
         Do("click resetskills", "wait 0.1");
         Assert.Equal(1, Saved("sp"));
-        Assert.All(new[] { "up_hp", "up_accuracy", "up_rof", "up_split", "up_explode", "up_dmg", "up_mag_rad", "up_player_speed" },
-            key => Assert.Equal(0, Saved(key)));
+        Assert.All(Upgrades, key => Assert.Equal(0, Saved(key)));
         Do("click start", "wait 1");
         Assert.True(Runtime.levelling_up);
         Assert.True(OnScreen(One<UIManager>().cardsPanel));
@@ -103,8 +102,7 @@ public class JobTests : Play
         Runtime.UpgradeType type = Game.cards[0].upgrade.type;
         Do("click card0", "wait 1");
         Assert.Equal(2, Saved("sp"));
-        string key = new[] { "up_hp", "up_accuracy", "up_rof", "up_split", "up_explode", "up_dmg", "up_mag_rad", "up_player_speed" }[(int)type];
-        Assert.Equal(1, Saved(key));
+        Assert.Equal(1, Saved(Upgrades[(int)type]));
         Assert.False(Runtime.levelling_up);
         Assert.NotEmpty(Host.Active<EnemySlug>());
     }
@@ -221,7 +219,7 @@ public class JobTests : Play
         for (int i = 0; i < 180 && Math.Abs(Runtime.exp * 470f / Runtime.exp_cap - bar.sizeDelta.x) > 0.5f; i++)
             Host.Frame();
         Assert.Equal(Runtime.exp * 470f / Runtime.exp_cap, bar.sizeDelta.x, 0.5f);
-        Assert.Equal(0, Saved("up_hp") + Saved("up_accuracy") + Saved("up_rof") + Saved("up_split") + Saved("up_explode") + Saved("up_dmg") + Saved("up_mag_rad") + Saved("up_player_speed"));
+        Assert.All(Upgrades, key => Assert.Equal(0, Saved(key)));
     }
 
     [Fact]

@@ -97,11 +97,11 @@ public abstract class Play : IDisposable
     }
 
     // Takes a slug from the pool and holds it in the line of fire, 3 units right of the player.
-    protected static EnemySlug Target(Vector3 offset = default)
+    protected static EnemySlug Target()
     {
         EnemySlug slug = Runtime.ene_slugPool.Get().GetComponent<EnemySlug>();
         slug.Init(0);
-        slug.transform.position = Player + new Vector3(3f, 0f) + offset;
+        slug.transform.position = Player + new Vector3(3f, 0f);
         return slug;
     }
 
@@ -143,6 +143,9 @@ public abstract class Play : IDisposable
         Do("wait 2");
         Assert.Equal(2, Runtime.perma_lvl);
     }
+
+    // The saved upgrade counts, in the order of Runtime.UpgradeType.
+    protected static readonly string[] Upgrades = { "up_hp", "up_accuracy", "up_rof", "up_split", "up_explode", "up_dmg", "up_mag_rad", "up_player_speed" };
 
     protected static int Saved(string key)
     {

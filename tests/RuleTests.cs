@@ -82,7 +82,7 @@ public class RuleTests : Play
         for (int i = 0; i < 6 && !Host.Active<Bomb>().Any(); i++)
             KillOne();
         Bomb bomb = One<Bomb>();
-        EnemySlug near = Target(new Vector3(0f, 0.6f));
+        EnemySlug near = Target();
         near.transform.position = bomb.transform.position + new Vector3(0f, 0.6f);
         float scale = bomb.transform.localScale.x;
         Do("wait 0.4");
