@@ -48,7 +48,7 @@ public class Bomb : MonoBehaviour {
             // Only hits while alpha is above 0.2, so a fading blast stops damaging before it is
             // recycled.
             if ( sr.color.a > 0.2f )
-            other.gameObject.GetComponent<EnemySlug>( ).Hit( );
+            other.gameObject.GetComponent<EnemySlug>( ).BombHit( );
             
         }
     }//* ON TRIGGER ENTER

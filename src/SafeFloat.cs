@@ -7,9 +7,9 @@ using System;
 public struct SafeFloat
 {
 	
-	private float offset;
+	private double offset;
 	private
-		float value;
+		double value;
 
 	public SafeFloat(float value = 0)
 	{
@@ -22,7 +22,7 @@ public struct SafeFloat
 
 	public float GetValue()
 	{
-		return value - offset;
+		return (float)(value - offset);
 	}
 
     public void Dispose()

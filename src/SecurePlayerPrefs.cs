@@ -18,7 +18,12 @@ public class SecurePlayerPrefs
          properties.Add(str);
       }
 
-      Save();
+      // Signs only a save that has no checksum yet, so values edited while the game was closed
+      // are still refused.
+      if (!PlayerPrefs.HasKey("CHECKSUM" + TocToc.GetToc()))
+      {
+         Save();
+      }
    }
 
    private static string GenerateChecksum()

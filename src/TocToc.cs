@@ -23,7 +23,7 @@ public class TocToc
       UTF8Encoding ue = new UTF8Encoding();
       byte[] bytes = ue.GetBytes(strToEncrypt);
       
-      MD5CryptoServiceProvider md5 = new MD5CryptoServiceProvider();
+      using MD5CryptoServiceProvider md5 = new MD5CryptoServiceProvider();
       byte[] hashBytes = md5.ComputeHash(bytes);
 
       string hashString = string.Empty;

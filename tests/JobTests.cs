@@ -333,6 +333,12 @@ public class JobTests : Play
         Assert.Equal(1, Saved("plvl"));
         Assert.Equal(0, Saved("orbs"));
         Assert.False(Corrupted.indeed);
+        Relaunch();
+        Assert.Equal("game", Host.scene);
+        Assert.False(Corrupted.indeed);
+        File.WriteAllLines(PlayerPrefs.file, File.ReadAllLines(PlayerPrefs.file).Select(l => l.StartsWith("plvl=") ? "plvl=7" : l));
+        Assert.Contains("save-data corrupted!", Printed(() => { Relaunch(); Do("wait 1"); }));
+        Assert.Equal(1, Saved("plvl"));
     }
 
     [Fact]

@@ -1,6 +1,8 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using Xunit;
@@ -22,7 +24,9 @@ public abstract class Play : IDisposable
         PlayerPrefs.file = Path.GetTempFileName();
         Host.quit = false;
         Corrupted.indeed = false;
-        SecurePlayerPrefs.Save();
+        // The first launch's Create signs a new save file; after it, the file is signed here.
+        if (!Runtime.first_call)
+            SecurePlayerPrefs.Save();
         Launch();
     }
 
@@ -41,6 +45,14 @@ public abstract class Play : IDisposable
         SceneManager.LoadScene("game");
         Host.Frame();
         Host.Frame();
+    }
+
+    // Starts the game as a new process would: the save-data keys are registered again.
+    protected static void Relaunch()
+    {
+        ((List<string>)typeof(SecurePlayerPrefs).GetField("properties", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null)).Clear();
+        Runtime.first_call = true;
+        Launch();
     }
 
     protected static void Do(params string[] lines)

@@ -85,9 +85,11 @@ public class RuleTests : Play
         EnemySlug near = Target();
         near.transform.position = bomb.transform.position + new Vector3(0f, 0.6f);
         float scale = bomb.transform.localScale.x;
+        int hits = Game.as_hit.plays;
         Do("wait 0.4");
         Assert.True(bomb.transform.localScale.x > scale);
-        Assert.True(Field(near, "hp") < 3f);
+        Assert.Equal(3f - Runtime.bullet_dmg / 6f, Field(near, "hp"), 3);
+        Assert.Equal(hits, Game.as_hit.plays);
         Do("wait 1.5");
         Assert.False(bomb.gameObject.activeSelf);
     }
