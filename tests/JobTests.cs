@@ -322,8 +322,9 @@ public class JobTests : Play
     [Fact]
     public void EditedSaveIsRefusedAndTheCorruptedSceneStartsTheGameClean()
     {
+        void EditLevel() => File.WriteAllLines(PlayerPrefs.file, File.ReadAllLines(PlayerPrefs.file).Select(l => l.StartsWith("plvl=") ? "plvl=7" : l));
         PermanentLevelUp();
-        File.WriteAllLines(PlayerPrefs.file, File.ReadAllLines(PlayerPrefs.file).Select(l => l.StartsWith("plvl=") ? "plvl=7" : l));
+        EditLevel();
         string printed = Printed(() => Do("click restart", "wait 1"));
         Assert.Contains("save-data corrupted!", printed);
         Assert.Equal("game", Host.scene);
@@ -336,7 +337,7 @@ public class JobTests : Play
         Relaunch();
         Assert.Equal("game", Host.scene);
         Assert.False(Corrupted.indeed);
-        File.WriteAllLines(PlayerPrefs.file, File.ReadAllLines(PlayerPrefs.file).Select(l => l.StartsWith("plvl=") ? "plvl=7" : l));
+        EditLevel();
         Assert.Contains("save-data corrupted!", Printed(() => { Relaunch(); Do("wait 1"); }));
         Assert.Equal(1, Saved("plvl"));
     }
