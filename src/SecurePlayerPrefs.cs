@@ -11,11 +11,9 @@ public class SecurePlayerPrefs
    {
       for (int i = 0; i < _properties.Length; i++)
       {
-         string str = _properties[i];
-
          // Order of registration matters: the checksum concatenates properties in list order, so
          // Create must register them in the same order every session.
-         properties.Add(str);
+         properties.Add(_properties[i]);
       }
 
       // Signs only a save that has no checksum yet, so values edited while the game was closed
@@ -47,9 +45,7 @@ public class SecurePlayerPrefs
 
    public static void Save()
    {
-      string str = GenerateChecksum();
-            
-      PlayerPrefs.SetString("CHECKSUM" + TocToc.GetToc(), str);
+      PlayerPrefs.SetString("CHECKSUM" + TocToc.GetToc(), GenerateChecksum());
 
       PlayerPrefs.Save();
    }
@@ -63,10 +59,10 @@ public class SecurePlayerPrefs
       {
          return true;
       }
-      string src = PlayerPrefs.GetString("CHECKSUM" + TocToc.GetToc());
-      string b = GenerateChecksum();
+      string stored = PlayerPrefs.GetString("CHECKSUM" + TocToc.GetToc());
+      string generated = GenerateChecksum();
 
-      return !TocToc.CompareHashes(src, b);
+      return !TocToc.CompareHashes(stored, generated);
    }
 
    public static string GetString(string name, string def_value = "")
@@ -95,18 +91,18 @@ public class SecurePlayerPrefs
 
    public static int GetInt(string name, int def_value)
    {
-      string full_name = GetString(name, def_value + string.Empty);
+      string value = GetString(name, def_value + string.Empty);
 
       // -1 signals an unregistered key or a failed checksum, so a stored -1 cannot be told apart
       // from an error.
-      return full_name == null ? -1 : int.Parse(full_name);
+      return value == null ? -1 : int.Parse(value);
    }
 
    public static float GetFloat(string name, float def_value)
    {
-      string full_name = GetString(name, def_value + string.Empty);
+      string value = GetString(name, def_value + string.Empty);
 
-      return full_name == null ? -1f : float.Parse(full_name);
+      return value == null ? -1f : float.Parse(value);
    }
 
    public static bool SetString(string name, string value)
