@@ -688,11 +688,11 @@ public class Runtime : MonoBehaviour {
                 {
                     if (Random.Range(0, 2) == 0)
                         tmp_slug.transform.position = new Vector2(
-                            Random.Range(-spl, spl), +spl + Random.Range(0f, 12f)) +
+                            Random.Range(-spl, spl), +spl + Random.Range(0f, spl)) +
                             playerPosition;
                     else
                     tmp_slug.transform.position = new Vector2(
-                        Random.Range(-spl, spl), -spl - Random.Range(0f, 12f)) +
+                        Random.Range(-spl, spl), -spl - Random.Range(0f, spl)) +
                         playerPosition;
                 }
 

@@ -26,10 +26,7 @@ public static class Tools
    public static Color color_transparent = new Color(0f, 0f, 0f, 0f);
    public static Color color_transparent_white = new Color(1f, 1f, 1f, 0.00f);
    public static Color color_explosion = new Color(1f, 1f, 1f, 0.6f);
-   /// <summary>
-   /// Stored as Vector2 (-1, -1); the z of the Vector3 is dropped by the cast.
-   /// </summary>
-   public static Vector2 positionWarper = (Vector2)new Vector3(-1f, -1f);
+   public static Vector2 positionWarper = new Vector2(-1f, -1f);
 
    public static float screen_limit_w, screen_limit_h;
 
