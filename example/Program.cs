@@ -69,6 +69,13 @@ public static class Program
         }
     }
 
+    // A panel is on screen when its centre, measured from the middle of the screen, lies inside the
+    // 800 x 600 pixels.
+    public static bool OnScreen(RectTransform panel)
+    {
+        return Math.Abs(panel.localPosition.x) < 400 && Math.Abs(panel.localPosition.y) < 300;
+    }
+
     static string Screen()
     {
         List<string> s = new List<string> { "t=" + Time.unscaledTime.ToString("F2"), "scene=" + Host.scene };
@@ -79,7 +86,7 @@ public static class Program
             RectTransform[] panels = { ui.titlescreenPanel, ui.settingsPanel, ui.cardsPanel, ui.expPanel, ui.gameoverPanel };
             PlayerControls player = Host.Active<PlayerControls>().First();
             s.Add("status=" + Runtime.gameStatus);
-            s.Add("panels=" + string.Join(",", panels.Where(p => Math.Abs(p.localPosition.x) < 400 && Math.Abs(p.localPosition.y) < 300).Select(p => p.gameObject.name)));
+            s.Add("panels=" + string.Join(",", panels.Where(OnScreen).Select(p => p.gameObject.name)));
             s.Add("lvl=" + runtime.txt_lvl.text + " next=" + runtime.txt_nextLvl.text + " hp=" + runtime.hp_text.text);
             s.Add("exp=" + Runtime.exp.ToString("F1") + "/" + Runtime.exp_cap.ToString("F1") + " player=" + player.transform.position);
             s.Add("slugs=" + Host.Active<EnemySlug>().Count() + " orbs=" + Host.Active<Orb>().Count() + " bullets=" + Host.Active<Bullet>().Count() + " bombs=" + Host.Active<Bomb>().Count());

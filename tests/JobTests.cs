@@ -4,6 +4,7 @@ using System.Linq;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
+using static Program;
 
 // One test a job of shared/JOBS.md, played as a player would.
 public class JobTests : Play

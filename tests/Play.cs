@@ -70,11 +70,6 @@ public abstract class Play : IDisposable
 
     protected static Vector3 Player { get { return One<PlayerControls>().transform.position; } }
 
-    protected static bool OnScreen(RectTransform panel)
-    {
-        return Math.Abs(panel.localPosition.x) < 400 && Math.Abs(panel.localPosition.y) < 300;
-    }
-
     protected static string Printed(Action act)
     {
         TextWriter console = Console.Out;
