@@ -47,7 +47,7 @@ public class JobTests : Play
         Do("click start", "mouse 700 300", "down Mouse0", "wait 3");
         Assert.True(Host.Active<Bullet>().Any());
         Assert.Equal(0, One<PlayerControls>().GetComponent<AudioSource>().plays);
-        Assert.Equal(0, Host.Active<MelodyInstruments>().Sum(m => m.low_kick.plays + m.high_kick.plays + m.nota.plays));
+        Assert.Equal(0, MusicPlays());
         Do("click sound");
         Launch();
         Assert.Equal("Sound Effects: ON", Game.btn_sound.text);
@@ -256,7 +256,7 @@ public class JobTests : Play
         KillOne();
         Die();
         int orbs = Runtime.orbsTaken, kills = Runtime.eneKilled, slugs = Host.Active<EnemySlug>().Count();
-        int notes = Host.Active<MelodyInstruments>().Sum(m => m.low_kick.plays + m.high_kick.plays + m.nota.plays);
+        int notes = MusicPlays();
         Assert.Equal(1, kills);
         Assert.InRange(orbs, 0, 12);
         Do("wait 3");
@@ -266,7 +266,7 @@ public class JobTests : Play
         Assert.Equal(2f * (orbs + 1), SecurePlayerPrefs.GetFloat("pexp", 0f));
         Assert.Equal(orbs, Saved("orbs"));
         Assert.Equal(1, Saved("enes"));
-        Assert.Equal(notes, Host.Active<MelodyInstruments>().Sum(m => m.low_kick.plays + m.high_kick.plays + m.nota.plays));
+        Assert.Equal(notes, MusicPlays());
         Assert.Equal(slugs, Host.Active<EnemySlug>().Count());
         Assert.InRange(Game.gameover_bar.sizeDelta.x, 1f, 2f * (orbs + 1) * 470f / 28f);
         Do("click restart", "wait 0.1");

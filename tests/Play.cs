@@ -70,6 +70,12 @@ public abstract class Play : IDisposable
 
     protected static Vector3 Player { get { return One<PlayerControls>().transform.position; } }
 
+    // Every kick and note the soundtrack has played.
+    protected static int MusicPlays()
+    {
+        return Host.Active<MelodyInstruments>().Sum(m => m.low_kick.plays + m.high_kick.plays + m.nota.plays);
+    }
+
     protected static string Printed(Action act)
     {
         TextWriter console = Console.Out;
